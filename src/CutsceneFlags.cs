@@ -1,0 +1,6 @@
+public enum CutsceneFlags
+{
+    None,
+    Retire,
+    ShowCredits
+}

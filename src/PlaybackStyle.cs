@@ -1,0 +1,5 @@
+public enum PlaybackStyle
+{
+    Portrait,
+    Full
+}

@@ -1,0 +1,8 @@
+public enum TokenEffect
+{
+    None,
+    Normal,
+    Laser,
+    DirectControl,
+    Invalid
+}

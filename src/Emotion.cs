@@ -1,4 +1,7 @@
 public enum Emotion
 {
-    Neutral
+    Neutral,
+    Happy,
+    Sad,
+    Surprised
 }

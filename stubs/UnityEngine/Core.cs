@@ -399,16 +399,16 @@ namespace UnityEngine
             if (!obj) return;
             if (obj is GameObject go)
             {
-                foreach (var child in go.transform.children.ToList()) destroyNow(child.gameObject);
-                foreach (var c in go.components.ToList()) destroyNow(c);
                 if (go.transform.parent) go.transform.parent.children.Remove(go.transform);
+                foreach (var child in go.transform.children.ToList()) destroyNow(child.gameObject);
                 go.destroyed = true;
+                foreach (var c in go.components.ToList()) destroyNow(c);
             }
             else if (obj is Component c)
             {
                 if (c.awoken) Send(c, "OnDestroy");
                 c.destroyed = true;
-                c.go.components.Remove(c);
+                if (!(c is Transform)) c.go.components.Remove(c);
                 components.Remove(c);
             }
         }

@@ -492,7 +492,7 @@ public class DialogueReader : MonoBehaviour
                 {
                   curText.Append("\n");
                 }
-                if (currentAction.Action == ScriptActionEnum.StartLine)
+                if (currentAction.Action == ScriptActionEnum.StartLine && currentAction.Progress == 0)
                 {
                   audibleCharCount = 0;
                 }

@@ -39,7 +39,7 @@ public class MachineToken : MonoBehaviour, IPointerClickHandler
     // Update is called once per frame
     void Update()
     {
-        if (TokenEffect == TokenEffect.Normal)
+        if (TokenEffect == TokenEffect.Invalid)
         {
             GetComponent<RectTransform>().anchoredPosition += new Vector2(0, 90f * 24f * Time.deltaTime);
         }

@@ -132,9 +132,8 @@ public class MusicPlayer : MonoBehaviour
 
    public void PlayTrack(string name, float fadeOutTime = 1f)
    {
-      // A pair that is still sounding is stopped at once instead of faded, which also cuts the
-      // start delay to 0.2 s.
-      if (playing)
+      // With nothing sounding there is nothing to fade, so the new track starts after 0.2 s.
+      if (!playing)
       {
          fadeOutTime = 0;
       }
@@ -154,8 +153,8 @@ public class MusicPlayer : MonoBehaviour
             sources[nextPlay1].loop = false;
             sources[nextPlay1].PlayScheduled(timeStart);
             // The loop starts right after the intro. For example, a 44100-sample intro at 44100 Hz
-            // puts it 1.0000227 s after timeStart. With no intro, the loop starts at timeStart.
-            nextLoop += (track.Intro.samples + 1.0) / track.Intro.frequency;
+            // puts it 1 s after timeStart. With no intro, the loop starts at timeStart.
+            nextLoop += (double)track.Intro.samples / track.Intro.frequency;
          }
 
          if (track.Loop)

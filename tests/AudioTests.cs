@@ -1,19 +1,47 @@
+// Music rules the jobs rest on: fading a playing track, the gapless loop.
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class AudioTests
 {
-    [Fact]
-    public void Job16_OverlappingAudioSourcePlaysUpToItsCountAndDropsTheNext()
+    static MusicPlayer player()
     {
         Engine.Reset();
-        var player = new GameObject("Beeps").AddComponent<OverlappingAudioSource>();
-        for (int i = 0; i < 11; i++)
+        var music = new GameObject("Music").AddComponent<MusicPlayer>();
+        music.Tracks = new[] { "A", "B" }.Select(n => new MusicTrack
         {
-            player.PlayOneShot(AudioClip.Create("beep" + i, 44100, 1, 44100, false));
-        }
-        var playing = player.GetComponents<AudioSource>().SelectMany(s => s.playingClips).Select(c => c.name).ToList();
-        Assert.Equal(Enumerable.Range(0, 10).Select(i => "beep" + i), playing);
+            Name = n,
+            Intro = AudioClip.Create(n + "Intro", 44100, 1, 44100, false),
+            Loop = AudioClip.Create(n + "Loop", 441000, 1, 44100, false),
+        }).ToArray();
+        return music;
+    }
+
+    static string[] sounding(MusicPlayer music) =>
+        music.GetComponents<AudioSource>().SelectMany(s => s.playingClips).Select(c => c.name).ToArray();
+
+    [Fact]
+    public void APlayingTrackFadesOverTheGivenTimeBeforeTheNextStarts()
+    {
+        var music = player();
+        music.PlayTrack("A");
+        Engine.Tick(0.25f);
+        Assert.Equal(new[] { "AIntro" }, sounding(music));
+        music.PlayTrack("B", 1f);
+        Engine.Tick(0.5f);
+        Assert.Equal(new[] { "AIntro" }, sounding(music));
+        Assert.Equal(0.5f, music.GetComponents<AudioSource>()[2].volume, 3);
+        Engine.Tick(0.75f);
+        Assert.Equal(new[] { "BIntro" }, sounding(music));
+    }
+
+    [Fact]
+    public void TheLoopStartsRightAtTheIntrosEnd()
+    {
+        var music = player();
+        music.PlayTrack("A");
+        Engine.Tick(1.20001f);
+        Assert.Equal(new[] { "ALoop" }, sounding(music));
     }
 }

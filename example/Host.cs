@@ -46,6 +46,11 @@ public static class Host
         var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0) return true;
         string verb = words[0];
+        if (!Commands.Contains(verb + " ") && verb != "show" && verb != "quit")
+        {
+            Console.WriteLine($"unknown command: {verb} (commands: {Commands})");
+            return true;
+        }
         try
         {
             if (verb == "quit") return false;
@@ -69,8 +74,7 @@ public static class Host
                 else if (verb == "leave") Array.ForEach(go.GetComponents<IPointerExitHandler>(), h => h.OnPointerExit(data));
                 else if (verb == "slide") go.GetComponent<Slider>().value = number(words[2]);
                 else if (verb == "pick") go.GetComponent<TMP_Dropdown>().value = int.Parse(words[2]);
-                else if (verb == "move") go.transform.position = new Vector3(number(words[2]), number(words[3]), number(words[4]));
-                else Console.WriteLine($"unknown command: {verb} (commands: {Commands})");
+                else go.transform.position = new Vector3(number(words[2]), number(words[3]), number(words[4]));
             }
         }
         catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is NullReferenceException)

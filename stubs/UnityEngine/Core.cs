@@ -178,8 +178,6 @@ namespace UnityEngine
 
         public Transform parent { get => parent_; set => SetParent(value); }
 
-        public int childCount => children.Count;
-
         public Transform GetChild(int index) => children[index];
 
         public Vector3 position

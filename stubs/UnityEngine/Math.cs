@@ -27,6 +27,8 @@ namespace UnityEngine
 
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 
+        public float this[int index] => index == 0 ? x : index == 1 ? y : z;
+
         public static Vector3 zero => new Vector3(0, 0, 0);
         public float sqrMagnitude => x * x + y * y + z * z;
         public float magnitude => MathF.Sqrt(sqrMagnitude);

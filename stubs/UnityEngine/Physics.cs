@@ -114,14 +114,12 @@ namespace UnityEngine
             foreach (var box in Engine.Running<BoxCollider>().Where(c => c.enabled && !c.isTrigger))
             {
                 Bounds b = box.bounds;
+                Vector3 min = b.min, max = b.max;
                 float near = 0f, far = float.MaxValue;
                 bool miss = false;
                 for (int axis = 0; axis < 3 && !miss; axis++)
                 {
-                    float o = axis == 0 ? ray.origin.x : axis == 1 ? ray.origin.y : ray.origin.z;
-                    float d = axis == 0 ? ray.direction.x : axis == 1 ? ray.direction.y : ray.direction.z;
-                    float lo = axis == 0 ? b.min.x : axis == 1 ? b.min.y : b.min.z;
-                    float hi = axis == 0 ? b.max.x : axis == 1 ? b.max.y : b.max.z;
+                    float o = ray.origin[axis], d = ray.direction[axis], lo = min[axis], hi = max[axis];
                     if (MathF.Abs(d) < 1e-8f)
                     {
                         miss = o < lo || o > hi;

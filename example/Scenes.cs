@@ -184,7 +184,9 @@ public static class Scenes
         gm.MainCamera = cam.gameObject.AddComponent<CameraAnimationCallbacks>();
         var camAnimator = gm.MainCamera.Animator = cam.gameObject.AddComponent<Animator>();
         camAnimator.AddLayer("Base Layer", "Idle");
-        camAnimator.OnTrigger("IntroAnim", () => camAnimator.Play("Intro"));
+        var camIntro = cam.gameObject.AddComponent<Animation>();
+        camIntro.endEvents = new[] { "StartPlay" };
+        camAnimator.OnTrigger("IntroAnim", () => { camAnimator.Play("Intro"); camIntro.Play(); });
         camAnimator.AddExit("Intro", "Idle");
 
         gm.BackgroundMusic = add<MusicPlayer>("BackgroundMusic");

@@ -308,7 +308,9 @@ public class JobTests
     public void Job20_CameraAnimationCallback()
     {
         var gm = Start();
-        gm.MainCamera.StartPlay();
+        gm.State = GameManager.ModalState.Cutscene;
+        gm.MainCamera.StartIntro();
+        Host.Wait(1.1f);
         Assert.Equal(GameManager.ModalState.PlayCrane, gm.State);
         Assert.True(gm.ClawMachineUI.gameObject.activeSelf);
     }

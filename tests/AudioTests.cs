@@ -18,22 +18,19 @@ public class AudioTests
         return music;
     }
 
-    static string[] sounding(MusicPlayer music) =>
-        music.GetComponents<AudioSource>().SelectMany(s => s.playingClips).Select(c => c.name).ToArray();
-
     [Fact]
     public void APlayingTrackFadesOverTheGivenTimeBeforeTheNextStarts()
     {
         var music = player();
         music.PlayTrack("A");
         Engine.Tick(0.25f);
-        Assert.Equal(new[] { "AIntro" }, sounding(music));
+        Assert.Equal(new[] { "AIntro" }, Play.Sounding());
         music.PlayTrack("B", 1f);
         Engine.Tick(0.5f);
-        Assert.Equal(new[] { "AIntro" }, sounding(music));
+        Assert.Equal(new[] { "AIntro" }, Play.Sounding());
         Assert.Equal(0.5f, music.GetComponents<AudioSource>()[2].volume, 3);
         Engine.Tick(0.75f);
-        Assert.Equal(new[] { "BIntro" }, sounding(music));
+        Assert.Equal(new[] { "BIntro" }, Play.Sounding());
     }
 
     [Fact]
@@ -42,6 +39,6 @@ public class AudioTests
         var music = player();
         music.PlayTrack("A");
         Engine.Tick(1.20001f);
-        Assert.Equal(new[] { "ALoop" }, sounding(music));
+        Assert.Equal(new[] { "ALoop" }, Play.Sounding());
     }
 }

@@ -50,7 +50,6 @@ public class DialogueTests
     [Fact]
     public void BracketActionsChangeExpressionBackgroundColourStyleAndFade()
     {
-        var gm = Game;
         var reader = play("R: [happy: 1]Hi\n\nR: [expression: surprised]Oh [sad]no\n\nR: [bgcolor: #FF000080][background: STREET]Street\n\n" +
             "R: [style: full]Full\n\nR: [style: portrait]Back\n\nR: [fadeout]Dark");
         var portrait = reader.Speakers[1].Portrait;

@@ -208,7 +208,6 @@ public class JobTests
     [Fact]
     public void Job13_EndOfARound()
     {
-        var gm = Game;
         Round();
         Run("click Retire", "wait 0.1");
         Assert.Equal("TransitionRetired", Game.DialogueReader.Script.name);

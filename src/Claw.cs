@@ -101,8 +101,8 @@ public class Claw : MonoBehaviour
     {
         if (this.State == ModalState.LowerForGrab)
         {
-            TargetExtension = Mathf.MoveTowards(TargetExtension, this.MaxExtension, this.MaxYVeloxity * Time.fixedDeltaTime);
-            if (this.currentExtension_ == MaxExtension)
+            TargetExtension = Mathf.MoveTowards(TargetExtension, 1, this.MaxYVeloxity * Time.fixedDeltaTime);
+            if (this.currentExtension_ == 1)
             {
                 this.State = ModalState.WaitForGrab;
                 this.waitTimer_ = 0.5f;

@@ -377,7 +377,7 @@ public class DialogueReader : MonoBehaviour
     script_.Add(new ScriptAction(ScriptActionEnum.EndScript));
 
     foreach (var s in Speakers) s.setExpression("neutral");
-    ChangeSpeaker(Speakers[firstSpeaker]);
+    ChangeSpeaker(firstSpeaker >= 0 ? Speakers[firstSpeaker] : null);
 
     SpeakerLabel.text = "";
     CurrentText = "";

@@ -346,7 +346,7 @@ public class MachineContentsGen : MonoBehaviour
     int CleanupOutsideMachine()
     {
         int removalCount = 0;
-        foreach (GameObject machineObj in machineObjs)
+        foreach (GameObject machineObj in machineObjs.ToList())
         {
             Rigidbody[] rigidbodies = machineObj.GetComponentsInChildren<Rigidbody>();
             foreach (Rigidbody rigidBody in rigidbodies)
@@ -354,7 +354,9 @@ public class MachineContentsGen : MonoBehaviour
                 if (!InsideMachineVolume.bounds.Contains(rigidBody.transform.position))
                 {
                     PrizeParent.DestroyPrize(machineObj);
+                    machineObjs.Remove(machineObj);
                     ++removalCount;
+                    break;
                 }
             }
         }

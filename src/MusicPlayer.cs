@@ -164,13 +164,16 @@ public class MusicPlayer : MonoBehaviour
             sources[1 + nextPlay1].PlayScheduled(nextLoop);
          }
 
-         // Clearing the new pair's fade length lets setVolumeOnSources play it at full volume.
+         // Clearing the new pair's fade lets setVolumeOnSources play it at full volume, and keeps
+         // Update from stopping it when a fade started by an earlier Stop would have ended.
          if (lastPlayed == 1)
          {
+            fade1 = 0f;
             fadeDuration1 = 0f;
          }
          else if (lastPlayed == 2)
          {
+            fade2 = 0f;
             fadeDuration2 = 0f;
          }
       }

@@ -27,8 +27,9 @@ public class TokenTray : MonoBehaviour
       var tokens = GetComponentsInChildren<MachineToken>();
       foreach (var token in tokens)
       {
-         // Destroy takes effect at the end of the frame, so the old tokens are still children when
-         // RedoLayout runs below.
+         // Destroy takes effect at the end of the frame, so the old tokens leave the tray first;
+         // otherwise RedoLayout below would still space the new tokens among them.
+         token.transform.SetParent(null);
          Destroy(token.gameObject);
       }
 

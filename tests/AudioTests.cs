@@ -34,6 +34,20 @@ public class AudioTests
     }
 
     [Fact]
+    public void ATrackPlayedWhileAStoppedOneFadesKeepsSounding()
+    {
+        var music = player();
+        music.PlayTrack("A");
+        Engine.Tick(0.25f);
+        music.Stop(1f);
+        Engine.Tick(0.25f);
+        music.PlayTrack("B");
+        Engine.Tick(1f);
+        Engine.Tick(1f);
+        Assert.Equal(new[] { "BLoop" }, Play.Sounding());
+    }
+
+    [Fact]
     public void TheLoopStartsRightAtTheIntrosEnd()
     {
         var music = player();

@@ -48,6 +48,12 @@ public class DialogueTests
     }
 
     [Fact]
+    public void AScriptWithNoKnownSpeakerPlaysWithoutALabel()
+    {
+        Assert.Equal(new[] { ": plain", ": more" }, phrases(play("plain\n\nnobody: more")));
+    }
+
+    [Fact]
     public void BracketActionsChangeExpressionBackgroundColourStyleAndFade()
     {
         var reader = play("R: [happy: 1]Hi\n\nR: [expression: surprised]Oh [sad]no\n\nR: [bgcolor: #FF000080][background: STREET]Street\n\n" +

@@ -217,6 +217,8 @@ public class JobTests
         Assert.Equal(GameManager.ModalState.MainMenu, Game.State);
         Assert.True(Game.MainMenu.activeSelf);
         Assert.Contains("PlainEnding", File.ReadAllText(SaveFile));
+        Run("click Play", "wait 0.1");
+        Assert.Equal(new[] { -280f, -140f, 0f, 140f, 280f }, Game.TokenTray.GetComponentsInChildren<MachineToken>().Select(t => t.transform.localPosition.x));
     }
 
     [Fact]

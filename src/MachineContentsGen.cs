@@ -180,6 +180,7 @@ public class MachineContentsGen : MonoBehaviour
             Object.Destroy(go);
         }
         machineObjs.Clear();
+        machineObjsToSpawn.Clear();
     }
 
     public void GenerateAnimated()

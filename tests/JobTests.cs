@@ -235,6 +235,10 @@ public class JobTests
         contents.Cleanup();
         Host.Wait(0.1f);
         Assert.Empty(Prizes());
+        Run("click Play", "click Skip", "click Skip", "wait 1.5");
+        contents.Cleanup();
+        Run("wait 1");
+        Assert.DoesNotContain(Sounding(), s => s.EndsWith("Pop"));
     }
 
     [Fact]

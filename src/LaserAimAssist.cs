@@ -19,7 +19,6 @@ public class LaserAimAssist : MonoBehaviour
         Vector3 startPos = StartPoint.transform.position + StartOffset;
         Vector3 endPoint = startPos + new Vector3(0, -10, 0);
         RaycastHit hitInfo;
-        hitInfo = new RaycastHit();
         if (Physics.Raycast(new Ray(startPos, new Vector3(0, -1, 0)), out hitInfo))
         {
             endPoint = hitInfo.point;

@@ -125,8 +125,7 @@ public class MachineContentsGen : MonoBehaviour
 
     private GameObject spawnGachaObject()
     {
-        GameObject go = Object.Instantiate(randomFillerPrefab(), randomPositionInVolume(), Quaternion.identity);
-        return go;
+        return Object.Instantiate(randomFillerPrefab(), randomPositionInVolume(), Quaternion.identity);
     }
 
     List<GameObject> selectSpecialObjectPrefabs(int qty)
@@ -165,7 +164,6 @@ public class MachineContentsGen : MonoBehaviour
         {
             int index = Random.Range(0, workingPrefabList.Count);
             GameObject obj = workingPrefabList[index];
-            obj.GetComponent<PrizeParent>();
             selectedPrefabs.Add(obj);
             workingPrefabList.RemoveAll(go => go == obj);
         }

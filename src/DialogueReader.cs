@@ -32,7 +32,7 @@ public class DialogueSpeaker
   
   public AudioClip SpeechBeep;
 
-  int currentExpressionVaraint_ = 0;
+  int currentExpressionVariant_ = 0;
 
   Sprite getPortraitSprite(string expressionName, int variant = 0)
   {
@@ -64,7 +64,7 @@ public class DialogueSpeaker
   public void setExpression(string expressionName, int variant = 0)
   {
     currentExpression_ = expressionName;
-    currentExpressionVaraint_ = variant;
+    currentExpressionVariant_ = variant;
     if (Portrait)
     {
       Portrait.sprite = getPortraitSprite(expressionName, variant);
